@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Davigo.ModUploader
+{
+    public class AppScreen : MonoBehaviour
+    {
+        [SerializeField]
+        private ScreenType screenType;
+        public ScreenType ScreenType => screenType;
+    }
+}
