@@ -2,13 +2,12 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Davigo.ModUploader;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-namespace Davigo.ModUploader.Player
+namespace Davigo.ModUploader
 {
     /// <summary>
     /// Does the engine player's part: builds the scene as its scene file would, runs frames and
@@ -206,10 +205,13 @@ namespace Davigo.ModUploader.Player
                 foreach (var component in target.components)
                 {
                     var field = component.GetType().GetField((string)fieldsAndValues[i], BindingFlags.Instance | BindingFlags.NonPublic);
+                    if (field == null)
+                        continue;
+
                     var value = fieldsAndValues[i + 1];
-                    if (value is GameObject gameObject && field?.FieldType != typeof(GameObject))
-                        value = gameObject.GetComponent(field?.FieldType ?? typeof(Component));
-                    field?.SetValue(component, value);
+                    if (value is GameObject gameObject && field.FieldType != typeof(GameObject))
+                        value = gameObject.GetComponent(field.FieldType);
+                    field.SetValue(component, value);
                 }
             }
         }

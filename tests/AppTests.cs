@@ -64,7 +64,7 @@ namespace Davigo.ModUploader.Tests
             using (new Session(start: false))
             {
                 Console.SetIn(new StringReader("click QuitButton\ntype Email late@example.com\n"));
-                Player.Player.Main();
+                Player.Main();
                 Assert.Equal("type Email late@example.com", Console.In.ReadLine());
             }
         }

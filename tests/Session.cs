@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using Davigo.ModUploader.Player;
 using Garnevio.Govigedit;
 using UnityEngine;
 using Xunit;
@@ -20,7 +19,7 @@ namespace Davigo.ModUploader.Tests
 
         private readonly string config = Directory.CreateTempSubdirectory().FullName;
         private readonly TextWriter output = Console.Out;
-        private Player.Player player;
+        private Player player;
 
         public Session(bool signedIn = false, bool start = true)
         {
@@ -45,7 +44,7 @@ namespace Davigo.ModUploader.Tests
         public void Restart()
         {
             player?.Destroy();
-            player = new Player.Player();
+            player = new Player();
             Frame = player.Frame();
         }
 
