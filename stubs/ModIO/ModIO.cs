@@ -218,8 +218,9 @@ namespace ModIO
                 var owner = ModIOUnity.SignedInEmail();
                 var logo = modProfileDetails.logo?.EncodeToPNG();
                 ModIOUnity.Require(!string.IsNullOrEmpty(modProfileDetails.name) && !string.IsNullOrEmpty(modProfileDetails.summary) && logo != null, Result.InvalidModDetails, "A mod needs a name, a summary and a logo.");
-                var modId = new ModId(Directory.GetDirectories(ModIOUnity.ModsFolder).Length + 1);
-                var folder = Directory.CreateDirectory(Path.Combine(ModIOUnity.ModsFolder, modId.id.ToString())).FullName;
+                var mods = ModIOUnity.ModsFolder;
+                var modId = new ModId(Directory.GetDirectories(mods).Length + 1);
+                var folder = Directory.CreateDirectory(Path.Combine(mods, modId.id.ToString())).FullName;
                 File.WriteAllText(Path.Combine(folder, "owner.txt"), owner);
                 File.WriteAllText(Path.Combine(folder, "name.txt"), modProfileDetails.name);
                 File.WriteAllText(Path.Combine(folder, "summary.txt"), modProfileDetails.summary);
@@ -236,8 +237,9 @@ namespace ModIO
         {
             return Task.FromResult(ModIOUnity.Run(() =>
             {
+                var owner = ModIOUnity.SignedInEmail();
                 var folder = Path.Combine(ModIOUnity.ModsFolder, modfile.modId.id.ToString());
-                ModIOUnity.Require(Directory.Exists(folder) && ModIOUnity.Owner(folder) == ModIOUnity.SignedInEmail(), Result.ModNotFound, "The mod is not one of the user's mods.");
+                ModIOUnity.Require(Directory.Exists(folder) && ModIOUnity.Owner(folder) == owner, Result.ModNotFound, "The mod is not one of the user's mods.");
                 ModIOUnity.Require(Directory.Exists(modfile.directory), Result.FileNotFound, "The modfile's directory was not found.");
                 ModIOUnity.uploadHandle = new ProgressHandle();
                 var number = Directory.GetFiles(folder, "*.zip").Length + 1;
