@@ -133,14 +133,14 @@ namespace UnityEngine
 
         internal IEnumerable<GameObject> Descendants(bool includeInactive)
         {
+            if (!includeInactive && !activeInHierarchy)
+                yield break;
+
             yield return this;
             foreach (var child in transform.children.ToArray())
             {
-                if (includeInactive || child.gameObject.activeSelf)
-                {
-                    foreach (var descendant in child.gameObject.Descendants(includeInactive))
-                        yield return descendant;
-                }
+                foreach (var descendant in child.gameObject.Descendants(includeInactive))
+                    yield return descendant;
             }
         }
 

@@ -82,7 +82,7 @@ namespace Davigo.ModUploader
             // screen is re-entered.
             if (currentScreen != null)
             {
-                foreach (var exitable in currentScreen.GetComponentsInChildren<IExit>())
+                foreach (var exitable in currentScreen.GetComponentsInChildren<IExit>(true))
                 {
                    exitable.Exit(); 
                 }

@@ -27,9 +27,7 @@ namespace Davigo.ModUploader
         public void Initialize(Garnevio.Govigedit.CustomMap map)
         {
             title.text = map.Metadata.MapNameUi;
-            // This appends to the map's own description field as well as the label, so the text
-            // gains the file name on each call.
-            summary.text = map.Metadata.mapDescription += $"\n<alpha=#66>{Path.GetFileName(map.path)}</color>";
+            summary.text = map.Metadata.mapDescription + $"\n<alpha=#66>{Path.GetFileName(map.path)}</color>";
             if (map.PreviewImage != null)
             {
                 SetTexture(map.PreviewImage);
