@@ -25,7 +25,7 @@ namespace Davigo.ModUploader
         {
             // Every screen change resets the back target to Account, so SetPreviousScreen has to
             // be called after EnterScreen or its value is lost.
-            SingletonBehaviour<AppScreenController>.Instance.OnScreenChange += () =>
+            AppScreenController.Instance.OnScreenChange += () =>
             {
                 previousScreen = ScreenType.Account;
                 Debug.Log($"Reset screen");
@@ -35,7 +35,7 @@ namespace Davigo.ModUploader
             
             button.onClick.AddListener(() =>
             {
-                SingletonBehaviour<AppScreenController>.Instance.EnterScreen(previousScreen);
+                AppScreenController.Instance.EnterScreen(previousScreen);
             });
         }
     }

@@ -10,7 +10,7 @@ namespace Davigo.ModUploader
 
         private void Awake()
         {
-            SingletonBehaviour<AppScreenController>.Instance.OnScreenChange += () =>
+            AppScreenController.Instance.OnScreenChange += () =>
             {
                 HideError();
             };

@@ -18,7 +18,7 @@ namespace Davigo.ModUploader
             // already active.
             GetComponent<Button>().onClick.AddListener(() =>
             {
-                SingletonBehaviour<AppScreenController>.Instance.EnterScreen(screenType);
+                AppScreenController.Instance.EnterScreen(screenType);
                 onSwitchScreen.Invoke();
             });
         }

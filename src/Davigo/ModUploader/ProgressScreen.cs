@@ -25,7 +25,7 @@ namespace Davigo.ModUploader
         {
             returnToMenuButton.onClick.AddListener(() =>
             {
-                SingletonBehaviour<AppScreenController>.Instance.EnterScreen(ScreenType.Account);
+                AppScreenController.Instance.EnterScreen(ScreenType.Account);
             });
         }
 
