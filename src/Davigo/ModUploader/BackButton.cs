@@ -28,7 +28,7 @@ namespace Davigo.ModUploader
             AppScreenController.Instance.OnScreenChange += () =>
             {
                 previousScreen = ScreenType.Account;
-                Debug.Log($"Reset screen");
+                Debug.Log("Reset screen");
             };
             
             var button = GetComponent<Button>();

@@ -91,7 +91,7 @@ namespace Davigo.ModUploader
                     try
                     {
                         // Quote characters are stripped, which lets pasted quoted paths resolve.
-                        var customMap = new Garnevio.Govigedit.CustomMap(file.Replace("\"", ""));
+                        var customMap = new CustomMap(file.Replace("\"", ""));
 
                         // Files with null metadata are skipped silently and don't appear in the
                         // list.
@@ -136,13 +136,13 @@ namespace Davigo.ModUploader
 
             if (customMap.Metadata == null)
             {
-                ErrorDisplay.Instance.ShowError($"Map file is not valid! check if there's an update to the uploader, this one might not support that version." + $"\n(This uploader supports {GovigeditUtility.CurrentVersion})");
+                ErrorDisplay.Instance.ShowError("Map file is not valid! check if there's an update to the uploader, this one might not support that version." + $"\n(This uploader supports {GovigeditUtility.CurrentVersion})");
                 return;
             }
 
             if (customMap.PreviewImage == null)
             {
-                ErrorDisplay.Instance.ShowError($"Maps require preview images to be uploaded. Please specify a preview image in your map settings, and then re-export your map.");
+                ErrorDisplay.Instance.ShowError("Maps require preview images to be uploaded. Please specify a preview image in your map settings, and then re-export your map.");
                 return;
             }
             
@@ -150,11 +150,11 @@ namespace Davigo.ModUploader
             // the enum count.
             if (customMap.Metadata.supportedPlatforms.Length != System.Enum.GetValues(typeof(SupportedPlatform)).Length)
             {
-                ErrorDisplay.Instance.ShowError($"Looks like you're trying to upload a quick export version of a map. Please export the full version of the map!");
+                ErrorDisplay.Instance.ShowError("Looks like you're trying to upload a quick export version of a map. Please export the full version of the map!");
                 return;
             }
 
-            if (modId == ModIO.ModId.Null)
+            if (modId == ModId.Null)
             {
                 var screen = AppScreenController.Instance.EnterScreen<PreviewScreen>(ScreenType.PreviewMap);
                 // Set after EnterScreen, because the screen change resets the back target.

@@ -15,8 +15,8 @@ namespace Garnevio.Govigedit
         
         private static string SaveDirectory => SaveDirectoryName;
 
-        private static bool IsPC => UnityEngine.Application.platform == RuntimePlatform.WindowsPlayer
-                                    || UnityEngine.Application.platform == RuntimePlatform.WindowsEditor;
+        private static bool IsPC => Application.platform == RuntimePlatform.WindowsPlayer
+                                    || Application.platform == RuntimePlatform.WindowsEditor;
 
 
         /// <summary>
