@@ -94,9 +94,9 @@ namespace Davigo.ModUploader
             
             // Enter handlers run after activation, so code in Enter can rely on active child
             // objects.
-            foreach (var exitable in currentScreen.GetComponentsInChildren<IEnter>())
+            foreach (var enterable in currentScreen.GetComponentsInChildren<IEnter>())
             {
-                exitable.Enter(); 
+                enterable.Enter(); 
             }
             
             return currentScreen;

@@ -169,13 +169,13 @@ namespace Davigo.ModUploader
 
                 // A local wrapper restores back navigation once the file upload finishes, without
                 // blocking the click handler.
-                async UniTaskVoid Forget()
+                async UniTaskVoid UploadFile()
                 {
                     await ModIOManager.Instance.AddFileToPage(modId, customMap);
                     screen.AllowReturnToMenu = true;
                 }
 
-                Forget().Forget();
+                UploadFile().Forget();
             }
         }
 
